@@ -36,7 +36,7 @@ public class CheckpointScript : MonoBehaviour
     /// Time.timeScale is 0 for the count, so only realtime waits advance here; scaled
     /// WaitForSeconds would never finish.
     /// </summary>
-    private IEnumerator RespawnAtCheckpoint(int countdownLength) {
+    public IEnumerator RespawnAtCheckpoint(int countdownLength) {
         canvas.SetActive(true);
 
         Time.timeScale = 0; // pause for countdown (must use WaitForSecondsRealtime)

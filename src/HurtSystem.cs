@@ -60,7 +60,7 @@ public class HurtSystem : MonoBehaviour
             GameObject.Find("Randy").GetComponent<Randy>().Release();
             currentHealth = health;
             GameObject camera = GameObject.Find("CheckpointCountdown");
-            StartCoroutine(camera.GetComponent<MyCheckpointScript>().RespawnAtCheckpoint(camera.GetComponent<MyCheckpointScript>().countdownLength));
+            StartCoroutine(camera.GetComponent<CheckpointScript>().RespawnAtCheckpoint(camera.GetComponent<CheckpointScript>().countdownLength));
         }
         // Every hit, including a fatal one, opens a short invulnerability window.
         StartCoroutine(iWindow());
