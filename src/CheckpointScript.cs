@@ -52,6 +52,7 @@ public class CheckpointScript : MonoBehaviour
         restartAtCheckpoint = false;
 
         Time.timeScale = 1; // unpause after countdown is finished
+        randy.InitialGrab();
 
         countdownText.text = "Go!";
         yield return new WaitForSecondsRealtime(1f);

@@ -30,6 +30,7 @@ public class Helper : MonoBehaviour
     public void DisplayDialogue(string text, float delay, string axis)
     {
         StopAllCoroutines();
+        timeScaleManager.EnterSlowMo(slowMotionTime, 3f);
         StartCoroutine(ScrollText(text));
         StartCoroutine(ConfirmAxis(delay, axis));
     }
@@ -80,6 +81,7 @@ public class Helper : MonoBehaviour
         }
 
         StartCoroutine(TransitionAvatar(3f, savedScale, Vector3.zero));
+        timeScaleManager.ExitSlowMo(3f);
         speechBubble.SetActive(false);
     }
 

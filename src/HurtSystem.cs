@@ -68,6 +68,11 @@ public class HurtSystem : MonoBehaviour
 
     }
 
+    void OnCollisionEnter(Collision other)
+    {
+        Hurt(hurtAmount);
+    }
+
     public void Heal(float amount)
     {
         currentHealth += amount;

@@ -24,7 +24,7 @@ public class UITImer : MonoBehaviour
     private bool timerActive;
 
     //Initialization
-    void start()
+    void Start()
     {
         elapsedTimeInSeconds = 0;
         minutesText = "00";

@@ -77,6 +77,7 @@ public class Umpire : MonoBehaviour
     void Start()
     {
         tally = new Tally();
+        timer.startTimer();
     }
 
     public void DoCollectibleFeat()
