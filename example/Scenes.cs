@@ -88,20 +88,20 @@ public static class Scenes
     static void MainMenu()
     {
         Transform canvas = Make("Canvas", ui: true).transform;
-        var menu = Add<MainMenuScript>("MainMenu", canvas);
+        var menu = Add<MainMenuScript>("Menu", canvas);
         menu.levelButtons = new[]
         {
-            Click("Level 1", canvas, menu.Level1), Click("Level 2", canvas, menu.Level2), Click("Level 3", canvas, menu.Level3),
+            Click("Level1", canvas, menu.Level1), Click("Level2", canvas, menu.Level2), Click("Level3", canvas, menu.Level3),
             Click("Options", canvas, menu.Options), Click("Credits", canvas, menu.Credits)
         };
         menu.options = Make("OptionsPanel", canvas, ui: true);
         Transform options = menu.options.transform;
-        menu.selectorButtons = new[] { Click("Invert X", options, menu.optionClick0), Click("Invert Y", options, menu.optionClick1) };
-        menu.optionsText = new[] { Text("Invert X Value", options), Text("Invert Y Value", options) };
-        Click("Reset Scores", options, menu.resetScoreBoard);
+        menu.selectorButtons = new[] { Click("InvertX", options, menu.optionClick0), Click("InvertY", options, menu.optionClick1) };
+        menu.optionsText = new[] { Text("InvertXValue", options), Text("InvertYValue", options) };
+        Click("ResetScores", options, menu.resetScoreBoard);
         Click("Back", options, menu.OptionsBack);
         menu.credits = Make("CreditsPanel", canvas, ui: true);
-        Text("Credits Text", menu.credits.transform, "Programming, art and sound by the team");
+        Text("CreditsText", menu.credits.transform, "Programming, art and sound by the team");
     }
 
     static readonly (Vector3 position, Vector3 direction)[] loomNodes =
@@ -267,7 +267,7 @@ public static class Scenes
         pause.audioManager = audio;
         pause.menu = Make("Pause Panel", hud, ui: true);
         Transform panel = pause.menu.transform;
-        pause.pausedButtons = new[] { Click("Resume", panel, pause.Resume), Click("Restart", panel, pause.Restart), Click("Main Menu", panel, pause.MainMenu) };
+        pause.pausedButtons = new[] { Click("Resume", panel, pause.Resume), Click("Restart", panel, pause.Restart), Click("MainMenu", panel, pause.MainMenu) };
 
         var timeScale = Add<TimeScaleManager>("TimeScaleManager");
         timeScale.timeFXVolume = Add<PostProcessVolume>("Time FX Volume");
@@ -332,7 +332,7 @@ public static class Scenes
                 board.leaderboardScores.Add(Text("Score " + rank, board.transform));
             }
             board.currentScore = Text("Your Score", board.transform);
-            board.buttons = new[] { Click("Replay", board.transform, board.Replay), Click("Main Menu", board.transform, board.MainMenu) };
+            board.buttons = new[] { Click("Replay", board.transform, board.Replay), Click("MainMenu", board.transform, board.MainMenu) };
             entry.leaderboard = Hidden(board.gameObject);
             wraith.endScreen = Hidden(entry.gameObject);
         }

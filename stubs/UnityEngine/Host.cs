@@ -64,6 +64,7 @@ namespace UnityEngine
             doomed.Clear();
             selected = null;
             pendingScene = null;
+            fixedTime = 0;
             activeScene = new Scene { name = scenes[buildIndex].name, buildIndex = buildIndex };
             building = true;
             try { scenes[buildIndex].build(); }
