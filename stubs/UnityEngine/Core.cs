@@ -35,8 +35,6 @@ namespace UnityEngine
         internal bool active = true, inScene;
         internal readonly List<Component> components = new List<Component>();
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
