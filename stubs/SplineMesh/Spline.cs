@@ -34,13 +34,17 @@ namespace SplineMesh
         const int Segments = 50;
         public SplineNode n1, n2;
         readonly float[] lengths = new float[Segments + 1];
+        readonly Vector3[] points = new Vector3[Segments + 1];
 
         public CubicBezierCurve(SplineNode n1, SplineNode n2)
         {
             this.n1 = n1;
             this.n2 = n2;
-            for (int i = 1; i <= Segments; i++)
-                lengths[i] = lengths[i - 1] + Vector3.Distance(Point((i - 1f) / Segments), Point((float)i / Segments));
+            for (int i = 0; i <= Segments; i++)
+            {
+                points[i] = Point((float)i / Segments);
+                if (i > 0) lengths[i] = lengths[i - 1] + Vector3.Distance(points[i - 1], points[i]);
+            }
         }
 
         public float Length => lengths[Segments];
@@ -74,7 +78,7 @@ namespace SplineMesh
             (float along, float away) best = (0, float.MaxValue);
             for (int i = 1; i <= Segments; i++)
             {
-                Vector3 a = Point((i - 1f) / Segments), b = Point((float)i / Segments);
+                Vector3 a = points[i - 1], b = points[i];
                 float f = (b - a).sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(location - a, b - a) / (b - a).sqrMagnitude) : 0;
                 float away = Vector3.Distance(location, a + (b - a) * f);
                 if (away < best.away) best = (lengths[i - 1] + f * (lengths[i] - lengths[i - 1]), away);
