@@ -28,7 +28,7 @@ public class JobTests
         Assert.Equal("Credits", Host.selected.name);
         Game.Play("13", "Vertical=-1");
         Assert.Equal("Level1", Host.selected.name);
-        Game.Play("Submit");
+        Game.Play("Submit", "1");
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
     }
 

@@ -72,9 +72,10 @@ namespace UnityEngine
             foreach (GameObject root in objects.Where(o => o.transform.parent is null).ToArray()) ActiveChanged(root);
         }
 
-        /// <summary>One frame of 1/60 s: fixed steps, Update, Invoke, coroutines, LateUpdate, end of frame.</summary>
+        /// <summary>One frame of 1/60 s: a scene load asked for in the last frame, fixed steps, Update, Invoke, coroutines, LateUpdate, end of frame.</summary>
         public static void Frame()
         {
+            if (pendingScene.HasValue) LoadScene(pendingScene.Value);
             frame++;
             Time.realtime += Time.unscaledDeltaTime;
             Time.now += Time.unscaledDeltaTime * Time.timeScale;
@@ -105,7 +106,6 @@ namespace UnityEngine
             Input.down.Clear();
             foreach (Object obj in doomed.ToArray()) Kill(obj);
             doomed.Clear();
-            if (pendingScene.HasValue) LoadScene(pendingScene.Value);
         }
 
         internal static void Created(GameObject obj)

@@ -9,7 +9,8 @@ namespace UnityEngine.UI
 {
     public class Image : Behaviour
     {
-        public float fillAmount = 1;
+        float fill = 1;
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp(value, 0, 1); }
         public Color color = Color.white;
     }
 
@@ -49,7 +50,7 @@ namespace TMPro
     public enum TextRenderFlags { DontRender = 0, Render = 255 }
 
     [Flags]
-    public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
+    public enum TMP_VertexDataUpdateFlags { Colors32 = 16 }
 
     public struct TMP_CharacterInfo
     {

@@ -20,9 +20,8 @@ namespace UnityEngine
     public class Collider : Behaviour
     {
         public bool isTrigger;
-        public Vector3 center;
         internal virtual float Radius => 0;
-        internal Vector3 WorldCenter => transform.TransformPoint(center);
+        internal Vector3 WorldCenter => transform.position;
         internal float WorldRadius => Radius * transform.LossyScale;
 
         internal Rigidbody Body
@@ -99,9 +98,9 @@ namespace UnityEngine
             {
                 if (body.useGravity) body.velocity += gravity * dt;
                 Vector3 move = body.velocity * dt;
-                if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) move.x = 0;
-                if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) move.y = 0;
-                if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) move.z = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) move.x = body.velocity.x = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) move.y = body.velocity.y = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) move.z = body.velocity.z = 0;
                 body.transform.position += move;
             }
             foreach (HingeJoint joint in joints.Where(j => Live(j) && j.connectedBody != null))

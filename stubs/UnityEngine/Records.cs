@@ -65,11 +65,10 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
         public float startSpeed, startSize, rateOverTime;
         public Color startColor;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
@@ -92,8 +91,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public int plays;
-        public void Play() => plays++;
+        public void Play() { }
     }
 
     public class Material : Object
