@@ -10,7 +10,7 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         float fill = 1;
-        public float fillAmount { get => fill; set => fill = Mathf.Clamp(value, 0, 1); }
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
         public Color color = Color.white;
     }
 

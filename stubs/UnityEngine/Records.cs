@@ -128,7 +128,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex;
     }
 
-    /// <summary>Loads at the end of the frame, from the scenes the host registered.</summary>
+    /// <summary>Loads when the next frame starts, from the scenes the host registered.</summary>
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) => Host.pendingScene = sceneBuildIndex;
