@@ -50,7 +50,7 @@ public class HurtSystem : MonoBehaviour
     public void Hurt(float amount)
     {
         if (invulnerable) return;
-        currentHealth -= hurtAmount;
+        currentHealth -= amount;
         audioManager.PlayHurt();
         bloodParticle.Play();
         // On death Randy is released and health refills at once. The checkpoint respawn countdown

@@ -111,6 +111,7 @@ public class ScoringSystem : MonoBehaviour
             AddScore(arialStreak);
             scoreData.acrobat += arialStreak;
             StartCoroutine(KillFeat(arialFeat, 3.0f, featFloatSpeed));
+            arialFeat = null;
             arialStreak = 0;
         }
     }

@@ -119,7 +119,7 @@ public class SpineGenerator : MonoBehaviour
         {
             // Perlin noise is sampled along a fixed row, so the angle drifts smoothly with
             // distance.
-            currentRotation = Mathf.Lerp(0, 360, Mathf.PerlinNoise(1.1f, currentDistance));
+            currentRotation = Mathf.Lerp(0, 360, Mathf.PerlinNoise(1.1f, currentDistance * 0.001f));
         }
         else if(currentSpinePlacePattern == SpinePlacePattern.Naked)
         {

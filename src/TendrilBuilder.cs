@@ -203,6 +203,8 @@ public class TendrilBuilder : MonoBehaviour
     // this function is responsible for transforming the core loom spline positions into the spline for the tendrils
     private SplineNode ApplyNodeOffset(SplineNode node, FollowPattern followPattern, float followDistance)
     {
+        // Direction is a control point, so the tangent runs from the position to it.
+        Vector3 tangent = node.Direction - node.Position;
         switch (followPattern)
         {
             case FollowPattern.Above:
@@ -216,19 +218,19 @@ public class TendrilBuilder : MonoBehaviour
                 node.Direction -= node.Up * followDistance;
                 break;
             case FollowPattern.Right:
-                // Rotating the direction 90 degrees about world Y gives a sideways offset in the
+                // Rotating the tangent 90 degrees about world Y gives a sideways offset in the
                 // horizontal plane only, regardless of node roll.
-                node.Position = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Position) + Quaternion.Euler(0, 90, 0) * (node.Direction.normalized) * followDistance);
-                node.Direction = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Direction) + Quaternion.Euler(0, 90, 0) * (node.Direction.normalized) * followDistance);
+                node.Position = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Position) + Quaternion.Euler(0, 90, 0) * (tangent.normalized) * followDistance);
+                node.Direction = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Direction) + Quaternion.Euler(0, 90, 0) * (tangent.normalized) * followDistance);
                 break;
             case FollowPattern.Left:
-                node.Position = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Position) + Quaternion.Euler(0, -90, 0) * (node.Direction.normalized) * followDistance);
-                node.Direction = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Direction) + Quaternion.Euler(0, -90, 0) * (node.Direction.normalized) * followDistance);
+                node.Position = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Position) + Quaternion.Euler(0, -90, 0) * (tangent.normalized) * followDistance);
+                node.Direction = this.transform.InverseTransformPoint(this.transform.TransformPoint(node.Direction) + Quaternion.Euler(0, -90, 0) * (tangent.normalized) * followDistance);
                 break;
             case FollowPattern.Orbit:
                 // The angle advances on every call, so successive nodes step around the source
                 // spline; with a speed of 45 a full turn takes 8 nodes.
-                Vector3 offset = (Quaternion.AngleAxis(currentTendrilRotation, node.Direction) * node.Up);
+                Vector3 offset = (Quaternion.AngleAxis(currentTendrilRotation, tangent) * node.Up);
                 node.Position += offset.normalized * followDistance;
                 node.Direction += offset.normalized * followDistance;
                 break;

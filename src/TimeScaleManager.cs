@@ -25,6 +25,7 @@ public class TimeScaleManager : MonoBehaviour
 
         // Resetting to 1 first makes every slow-motion ramp start from normal speed.
         Time.timeScale = 1f;
+        StopAllCoroutines();
         StartCoroutine(TransitionSlowMo(targetScale, transitionRate));
     }
 
@@ -32,6 +33,7 @@ public class TimeScaleManager : MonoBehaviour
     {
         // The weight and pitch reset below is overwritten on the coroutine's next frame as it
         // ramps.
+        StopAllCoroutines();
         StartCoroutine(TransitionSlowMo(1f, transitionRate));
         timeFXVolume.weight = 0;
         audioManager.SetPitch(1f);

@@ -88,7 +88,7 @@ public class Trolley : MonoBehaviour
         {
             var sample = spline.GetSampleAtDistance(currentDistance);
             // The velocity is chosen so the body covers the gap to the next sample in one step.
-            GetComponent<Rigidbody>().velocity = (sample.location - transform.localPosition) / Time.deltaTime;
+            GetComponent<Rigidbody>().velocity = (spline.transform.TransformPoint(sample.location) - transform.position) / Time.deltaTime;
             transform.localRotation = Quaternion.LookRotation(sample.tangent, Vector3.up);
         }
     }

@@ -224,6 +224,9 @@ public class JobTests
         Assert.Equal(0, Time.timeScale);
         Game.Play("190");
         Assert.True(randy.GetTrolley() != null);
+        Game.Play("130");
+        health.Hurt(25);
+        Assert.Equal(75, health.currentHealth);
     }
 
     [Fact]
@@ -339,6 +342,13 @@ public class JobTests
         Game.Play("Pivot=1", "30");
         Assert.Equal((1f, 0f), (Time.timeScale, avatar.localScale.x));
         Assert.False(Game.Shown("Dialogue"));
+        // Leaving slow motion while entering it still ramps: the later ramp alone runs on, so a pause holds.
+        var slowMotion = Game.Find<TimeScaleManager>("TimeScaleManager");
+        slowMotion.EnterSlowMo(0.4f, 3f);
+        Game.Play("5");
+        slowMotion.ExitSlowMo(3f);
+        Game.Play("60", "Cancel", "5");
+        Assert.Equal(0, Time.timeScale);
     }
 
     [Fact]
@@ -402,5 +412,7 @@ public class JobTests
         Assert.Equal(50, Game.Find<HingeJoint>("Test Pendulum").motor.targetVelocity);
         Game.Play("1");
         Assert.Equal(0, Game.Find<HingeJoint>("Test Pendulum").motor.force);
+        for (int frame = 0; frame < 60; frame++, Game.Play("1"))
+            Assert.InRange(avatar.position.y, avatar.parent.position.y - 0.01f, avatar.parent.position.y + 0.01f);
     }
 }

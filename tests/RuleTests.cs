@@ -56,6 +56,16 @@ public class RuleTests
     }
 
     [Fact]
+    public void TrolleyRidesARotatedAndScaledRailInItsOwnSpace()
+    {
+        Trolley trolley = TrolleyOn(new Vector3(0, 0, 1000));
+        trolley.transform.parent.rotation = Quaternion.Euler(0, 90, 0);
+        trolley.transform.parent.localScale = Vector3.one * 2;
+        Game.Play("30");
+        Assert.InRange(Vector3.Distance(new Vector3(0, 0, 55 * 0.5f), trolley.transform.localPosition), 0, 1);
+    }
+
+    [Fact]
     public void UmpireBonusLevelsStackWhileTheRocketRunsAndSmallAwardsAreIgnored()
     {
         Randy randy = Game.Ride();
@@ -238,9 +248,9 @@ public class RuleTests
         Game.Bench(() =>
         {
             var loom = new GameObject("Loom").AddComponent<Spline>();
-            for (int i = 0; i < 4; i++) loom.AddNode(new SplineNode(new Vector3(0, 0, 100 * i), new Vector3(0, 0, 100 * i + 30)));
+            for (int i = 0; i < 4; i++) loom.AddNode(new SplineNode(new Vector3(50, 0, 100 * i), new Vector3(50, 0, 100 * i + 30)));
             builder = loom.gameObject.AddComponent<TendrilBuilder>();
-            builder.tendrilData = new[] { TendrilBuilder.FollowPattern.Above, TendrilBuilder.FollowPattern.Below, TendrilBuilder.FollowPattern.Orbit }
+            builder.tendrilData = new[] { TendrilBuilder.FollowPattern.Above, TendrilBuilder.FollowPattern.Below, TendrilBuilder.FollowPattern.Orbit, TendrilBuilder.FollowPattern.Right }
                 .Select(p => new TendrilBuilder.TendrilData { followPattern = p }).ToArray();
             builder.tendrilFollowDistance = 10;
             builder.tendrilOrbitSpeed = 90;
@@ -252,11 +262,12 @@ public class RuleTests
             builder.BuildCaverns();
             builder.PopulateCollectibleData();
         });
-        Assert.Equal(new Vector3(0, 10, 100), builder.tendrilData[0].spline.nodes[1].Position);
-        Assert.Equal(new Vector3(0, -10, 200), builder.tendrilData[1].spline.nodes[2].Position);
-        // The orbit angle runs on across tendrils: the third starts at 360 degrees, then turns 90 about the direction.
-        Assert.Equal(new Vector3(0, 10, 0), builder.tendrilData[2].spline.nodes[0].Position);
-        Assert.Equal(new Vector3(-10, 0, 100), builder.tendrilData[2].spline.nodes[1].Position);
+        Assert.Equal(new Vector3(50, 10, 100), builder.tendrilData[0].spline.nodes[1].Position);
+        Assert.Equal(new Vector3(50, -10, 200), builder.tendrilData[1].spline.nodes[2].Position);
+        // The orbit angle runs on across tendrils: the third starts at 360 degrees, then turns 90 about the tangent.
+        Assert.Equal(new Vector3(50, 10, 0), builder.tendrilData[2].spline.nodes[0].Position);
+        Assert.Equal(new Vector3(40, 0, 100), builder.tendrilData[2].spline.nodes[1].Position);
+        Assert.Equal((new Vector3(60, 0, 300), new Vector3(60, 0, 330)), (builder.tendrilData[3].spline.nodes[3].Position, builder.tendrilData[3].spline.nodes[3].Direction));
         Assert.Equal(new[] { 100f, 200f }, builder.cavernData[0].spline.nodes.Select(n => n.Position.z));
         Assert.All(builder.collectibleData.Select((d, i) => (d, i)), e =>
         {
@@ -275,6 +286,28 @@ public class RuleTests
         var spines = Game.Find<SpineGenerator>("Loom");
         float first = Host.Objects.Where(o => o.name == "Spine(Clone)").Min(o => loom.GetDistanceFromLocation(o.transform.position));
         Assert.Equal(spines.startGap * spines.stepSize, first, 0);
+    }
+
+    [Fact]
+    public void PerlinSpinesDriftSmoothlyAlongTheRail()
+    {
+        Game.Bench(() =>
+        {
+            var rail = new GameObject("Rail").AddComponent<Spline>();
+            rail.AddNode(new SplineNode(Vector3.zero, new Vector3(0, 0, 300)));
+            rail.AddNode(new SplineNode(new Vector3(0, 0, 1500), new Vector3(0, 0, 1800)));
+            var spines = rail.gameObject.AddComponent<SpineGenerator>();
+            spines.spinePrefab = Host.Prefab(new GameObject("Spine"));
+            spines.startGap = 0;
+            spines.chunkSizePercent = 2;
+            // A seed whose first pattern is Perlin.
+            Random.InitState(9);
+        });
+        Game.Play("1");
+        float[] angles = Host.Objects.Where(o => o.name == "Spine(Clone)").OrderBy(o => o.transform.position.z).Select(o => o.transform.eulerAngles.z).ToArray();
+        Assert.Equal(100, angles.Length);
+        Assert.Equal(angles.Length, angles.Distinct().Count());
+        Assert.All(angles.Skip(1).Zip(angles), pair => Assert.InRange(Mathf.Abs(pair.First - pair.Second), 0, 10));
     }
 
     static ScoringSystem Scoring()
