@@ -242,13 +242,15 @@ public class Umpire : MonoBehaviour
 
         // updates display
         totalScoreDisplay.text = this.score + string.Empty;
-        // size increases with score gained; a bonus feat keeps the animation it started
-        if (totalScoreAnimation != null && score < bonusFeatTarget)
+        // a bonus feat keeps the animation it started
+        if (score >= bonusFeatTarget) return;
+        // size increases with score gained
+        if (totalScoreAnimation != null)
         {
             StopCoroutine(totalScoreAnimation);
         }
         // Peak font size runs from 55 to 95 at 1000 points, then eases to 45 over 0.5 s.
-        if (score < bonusFeatTarget) totalScoreAnimation = StartCoroutine(PlayScoreAnimation(0.5f, Mathf.Lerp(55, 95, score / 1000f), color));
+        totalScoreAnimation = StartCoroutine(PlayScoreAnimation(0.5f, Mathf.Lerp(55, 95, score / 1000f), color));
     }
 
     public void FinalizeScore()
