@@ -15,7 +15,6 @@ public class AvatarHover : MonoBehaviour
 	private void Update()
 	{
 		// The sine swings around the height the object had when it started.
-		float temp = restHeight;
-		transform.position = new Vector3(transform.position.x, temp + Mathf.Sin(Time.realtimeSinceStartup * frequency) * amplitude, transform.position.z);
+		transform.position = new Vector3(transform.position.x, restHeight + Mathf.Sin(Time.realtimeSinceStartup * frequency) * amplitude, transform.position.z);
 	}
 }

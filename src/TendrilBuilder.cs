@@ -151,15 +151,12 @@ public class TendrilBuilder : MonoBehaviour
     {
         for (int i = 0; i < tendrilData.Length; i++)
         {
-            var spline = this.spline;
-
             // The first node comes from the first curve's start; the loop below then adds every
             // curve end, giving one node per source node.
             tendrilData[i].spline.AddNode(ApplyNodeOffset(new SplineNode(spline.curves[0].n1.Position, spline.curves[0].n1.Direction), tendrilData[i].followPattern, tendrilFollowDistance));
 
             GenerateDroopingTendril(i, false);
 
-            int count = 0;
             // Assumes the source spline has at least one curve, since curves[0] is read above.
             foreach (CubicBezierCurve curve in spline.GetCurves())
             {
@@ -167,7 +164,6 @@ public class TendrilBuilder : MonoBehaviour
                 {
                     tendrilData[i].spline.AddNode(ApplyNodeOffset(new SplineNode(curve.n2.Position, curve.n2.Direction), tendrilData[i].followPattern, tendrilFollowDistance));
                 }
-                count++;
             }
         }
     }
