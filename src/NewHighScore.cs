@@ -46,12 +46,12 @@ public class NewHighScore : MonoBehaviour
         letters[currentPos].color = selectedColor;
         // Only the first character of each label is used, so every label needs at least one
         // character.
-        int curLetter = (int)letters[currentPos].text[0];
+        int curLetter = letters[currentPos].text[0];
         if(Input.GetAxisRaw("Vertical") > 0 && !upDownPressed)
         {
             curLetter += 1;
             // Wraps Z to A going up, and A to Z going down.
-            curLetter = curLetter > (int)'Z' ? (int)'A' : curLetter;
+            curLetter = curLetter > 'Z' ? 'A' : curLetter;
             letters[currentPos].text = ((char)curLetter).ToString();
             upDownPressed = true;
             StartCoroutine(delayKeyChange(0));
@@ -59,7 +59,7 @@ public class NewHighScore : MonoBehaviour
         if(Input.GetAxisRaw("Vertical") < 0 && !upDownPressed)
         {
             curLetter -= 1;
-            curLetter = curLetter < (int)'A' ? (int)'Z' : curLetter;
+            curLetter = curLetter < 'A' ? 'Z' : curLetter;
             letters[currentPos].text = ((char)curLetter).ToString();
             upDownPressed = true;
             StartCoroutine(delayKeyChange(0));

@@ -191,7 +191,7 @@ public class Randy : MonoBehaviour
         // The nearest point on the rail. Samples are in the spline's local space, hence the
         // conversion to world space on the next line.
         Vector3 position = rail.GetSampleAtDistance(rail.GetDistanceFromLocation(transform.position)).location;
-        position = (rail).gameObject.transform.TransformPoint(position);
+        position = rail.gameObject.transform.TransformPoint(position);
         ghostArm.SetActive(true);
         ghostArm.transform.LookAt(position);
         // The z scale is set to the distance, so the arm stretches along its local z from Randy to
