@@ -59,8 +59,8 @@ public class HurtSystem : MonoBehaviour
         {
             GameObject.Find("Randy").GetComponent<Randy>().Release();
             currentHealth = health;
-            GameObject camera = GameObject.Find("CheckpointCountdown");
-            StartCoroutine(camera.GetComponent<CheckpointScript>().RespawnAtCheckpoint(camera.GetComponent<CheckpointScript>().countdownLength));
+            GameObject checkpointCountdown = GameObject.Find("CheckpointCountdown");
+            StartCoroutine(checkpointCountdown.GetComponent<CheckpointScript>().RespawnAtCheckpoint(checkpointCountdown.GetComponent<CheckpointScript>().countdownLength));
         }
         // Every hit, including a fatal one, opens a short invulnerability window.
         StartCoroutine(iWindow());

@@ -278,9 +278,9 @@ public class Randy : MonoBehaviour
         // the local x/y offset doubled with z dropped. Example: (3, -4, 7) gives (6, -8, 0), which
         // normalizes to (0.6, -0.8, 0). If Randy lies on the trolley's z axis, the sum is zero and
         // the anchor becomes zero.
-        Vector3 sumOfEulers = Vector3.Project(localRan, Vector3.up) + Vector3.Project(localRan, Vector3.down) + Vector3.Project(localRan, Vector3.right) + Vector3.Project(localRan, Vector3.left);
+        Vector3 sumOfProjections = Vector3.Project(localRan, Vector3.up) + Vector3.Project(localRan, Vector3.down) + Vector3.Project(localRan, Vector3.right) + Vector3.Project(localRan, Vector3.left);
         currentAnchorLength = Vector3.Distance(transform.position, trolley.transform.position);
-        hinge.connectedAnchor = -sumOfEulers.normalized * currentAnchorLength;
+        hinge.connectedAnchor = -sumOfProjections.normalized * currentAnchorLength;
 
         // The LookAt must run before CorrectRigOrientation, which may flip this result.
         rigPackageHandle.transform.LookAt(trolley.transform.position); // rotates demon arm rig package to fit trolley

@@ -8,8 +8,8 @@ public class Speedometer: MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        float intSpeed = toTrack.GetComponent<Rigidbody>().velocity.magnitude;
+        float currentSpeed = toTrack.GetComponent<Rigidbody>().velocity.magnitude;
         // Truncates toward zero, so 12.9 units/s shows as "12".
-        speed.text = ((int) intSpeed).ToString();
+        speed.text = ((int) currentSpeed).ToString();
     }
 }
